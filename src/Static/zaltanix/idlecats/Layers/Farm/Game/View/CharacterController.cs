@@ -1,0 +1,104 @@
+using UnityEngine;
+
+namespace zaltanix.idlecats
+{	
+	public class CharacterController : MonoBehaviour
+	{
+		//Game Object with multiple items
+		public GameObject[] items;
+		public Animator animator;
+
+		public enum eAction { Idle, Break1, Break2, Work, Work1, Work2, Run, Tired };
+		public enum eType { FARMER, MANAGER, MAYOR, MECHANIC, SCIENTIST };
+		public eType type = eType.FARMER;
+
+		[HideInInspector] public float timeLeft;
+		[HideInInspector] public eAction currentAction;
+		[HideInInspector] public GameFarmModel currentFarm;
+		[HideInInspector] public GameCropModel currentCrop;
+		[HideInInspector] public FarmModel farmModel;
+		[HideInInspector] public Transform targetSpot;
+		[HideInInspector] public bool isNormalDirection;
+		public Transform cachedTransform;
+
+		public void Enable ()
+		{
+
+		}
+
+		public void Disable ()
+		{
+			currentFarm = null;
+			currentCrop = null;
+			targetSpot = null;
+			farmModel = null;
+		}
+
+		public void PlayAction(eAction action) {
+			currentAction = action;
+			string sAction = action.ToString ();
+			TriggerAnim(sAction);
+		}
+
+		private void TriggerAnim(string name) {
+			animator.SetTrigger (name);
+		}
+
+		public void EnableFarmerShovel(){
+			items [0].SetActive (true);
+			items [1].SetActive (false);
+		}
+
+		public void EnableFarmerWateringCan(){
+			items [0].SetActive (false);
+			items [1].SetActive (true);
+		}
+
+		public void EnableManagerFolder(){
+			items [0].SetActive (true);
+			items [1].SetActive (false);
+		}
+
+		public void EnableManagerPhone(){
+			items [0].SetActive (false);
+			items [1].SetActive (true);
+		}
+
+		public void EnableMayorPhone(){
+			items [0].SetActive (true);
+		}
+
+		public void DisableMayorPhone(){
+			items [0].SetActive (false);
+		}
+
+		public void EnableMechanicWrench(){
+			items [0].SetActive (true);
+			items [1].SetActive (false);
+		}
+
+		public void EnableMechanicWrenchAnim(){
+			items [0].SetActive (false);
+			items [1].SetActive (true);
+		}
+
+		public void EnableScientistTestTubes(){
+			items [0].SetActive (false);
+			items [1].SetActive (true);
+			items [2].SetActive (true);
+		}
+
+		public void EnableScientistFolder(){
+			items [0].SetActive (true);
+			items [1].SetActive (false);
+			items [2].SetActive (false);
+		}
+
+		public void DisableAll(){
+			for (int i = 0; i < items.Length; i++) {
+				var item = items [i];
+				item.SetActive (false);
+			}
+		}
+	}
+}
