@@ -1,4 +1,3 @@
-using Zaltanix.Core.Game.Spine;
 using Newtonsoft.Json;
 
 namespace zaltanix.idlecats {

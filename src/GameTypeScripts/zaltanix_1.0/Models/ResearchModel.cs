@@ -1,4 +1,3 @@
-using Zaltanix.Assets;
 using Zaltanix.Core.Game.Utils.ExtensionMethods;
 using UnityEngine;
 using Object = UnityEngine.Object;

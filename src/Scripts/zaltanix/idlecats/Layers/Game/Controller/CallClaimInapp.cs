@@ -1,6 +1,5 @@
 using zaltanix.coreserver.calls;
 using Zenject;
-using zaltanix.corebase.gacha;
 using zaltanix.corebase;
 using zaltanix.coreserver;
 using Newtonsoft.Json;

@@ -162,6 +162,11 @@ namespace zaltanix.idlecats
             }
         }
 
+        public GameFarmModel GetGameFarmModel(FarmModel farmModel)
+        {
+            return _gameFarmModels[farmModel.staticModel.type_index];
+        }
+
         public void RemoveCharacter(CharacterController characterController)
         {
             _characters.Remove(characterController);

@@ -26,6 +26,60 @@ namespace zaltanix.idlecats
 
 		}
 
+		public void initNewFarmer (FarmModel newFarmModel, CharacterSystem characterSystem, int cropIndex, int farmerIndex, int farmerTypeIndex)
+		{
+			GameFarmModel gameFarmModel = characterSystem.GetGameFarmModel (newFarmModel);
+			GameCropModel gameCropModel = gameFarmModel.crops [cropIndex];
+			int random = Random.Range (0, gameCropModel.freeFarmerSpotTransforms.Count);
+			Transform spot = gameCropModel.freeFarmerSpotTransforms [random];
+			gameCropModel.freeFarmerSpotTransforms.RemoveAt (random);
+			Init (newFarmModel, gameFarmModel, gameCropModel, spot, eType.FARMER);
+			animator.SetInteger ("type", farmerTypeIndex);
+		}
+
+		public void initManager (FarmModel newFarmModel, CharacterSystem characterSystem, int cropIndex, int farmerTypeIndex)
+		{
+			GameFarmModel gameFarmModel = characterSystem.GetGameFarmModel (newFarmModel);
+			GameCropModel gameCropModel = gameFarmModel.crops [cropIndex];
+			Init (newFarmModel, gameFarmModel, gameCropModel, gameCropModel.managerSpotTransforms [1], eType.MANAGER);
+			animator.SetInteger ("type", farmerTypeIndex);
+		}
+
+		public void initMayor (FarmModel newFarmModel, CharacterSystem characterSystem)
+		{
+			GameFarmModel gameFarmModel = characterSystem.GetGameFarmModel (newFarmModel);
+			Init (newFarmModel, gameFarmModel, gameFarmModel.crops [0], gameFarmModel.mayorSpotTransforms [0], eType.MAYOR);
+			isNormalDirection = true;
+			newFarmModel.mayor = this;
+		}
+
+		public void initMechanic (FarmModel newFarmModel, CharacterSystem characterSystem)
+		{
+			GameFarmModel gameFarmModel = characterSystem.GetGameFarmModel (newFarmModel);
+			Init (newFarmModel, gameFarmModel, gameFarmModel.crops [0], gameFarmModel.mechanicSpotTransform, eType.MECHANIC);
+			newFarmModel.mechanic = this;
+		}
+
+		public void initScientist (FarmModel newFarmModel, CharacterSystem characterSystem)
+		{
+			GameFarmModel gameFarmModel = characterSystem.GetGameFarmModel (newFarmModel);
+			Init (newFarmModel, gameFarmModel, gameFarmModel.crops [0], gameFarmModel.scientistSpotTransform, eType.SCIENTIST);
+			newFarmModel.scientist = this;
+		}
+
+		private void Init (FarmModel newFarmModel, GameFarmModel gameFarmModel, GameCropModel gameCropModel, Transform spot, eType newType)
+		{
+			farmModel = newFarmModel;
+			currentFarm = gameFarmModel;
+			currentCrop = gameCropModel;
+			targetSpot = spot;
+			type = newType;
+			cachedTransform.position = spot.position;
+			cachedTransform.rotation = spot.rotation;
+			PlayAction (eAction.Idle);
+			timeLeft = 0;
+		}
+
 		public void Disable ()
 		{
 			currentFarm = null;

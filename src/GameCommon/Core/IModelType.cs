@@ -1,0 +1,4 @@
+namespace Zaltanix.Core.Mechanics {
+public interface IModelType {
+	int id { get; }
+} }

@@ -1,0 +1,3 @@
+namespace zaltanix.corebase {
+public interface IGameDynamicModel {
+} }

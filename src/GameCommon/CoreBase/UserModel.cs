@@ -1,0 +1,3 @@
+namespace zaltanix.corebase.user {
+public class UserModel {
+} }

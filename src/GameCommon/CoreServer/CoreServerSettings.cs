@@ -1,0 +1,6 @@
+namespace zaltanix.coreserver {
+[System.Serializable]
+public class CoreServerSettings {
+	public string url;
+	public string session;
+} }

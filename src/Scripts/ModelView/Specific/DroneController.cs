@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace zaltanix.idlecats
+{
+    public class DroneController : MonoBehaviour
+    {
+    }
+}
