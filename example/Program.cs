@@ -39,7 +39,7 @@ namespace IdleCats.Example
                 for (int i = 0; i < 8; i++)
                 {
                     EngineLoop.Run(0.5f, DT);
-                    var cars = UnityEngine.Object.FindObjectsOfType<CarClientView>().Where(c => c.transform.position.z > -21 && c.transform.position.z < -5);
+                    var cars = UnityEngine.Object.FindObjectsOfType<CarClientView>().Where(c => Scene.OnCropRoad(c.transform.position, crop));
                     var walking = UnityEngine.Object.FindObjectsOfType<NewClientView>().Where(c => c.transform.parent == crop);
                     Console.WriteLine("  t=" + Time.time.ToString("0.0") + " cars on Crop0's road: " + Names(cars) + " | clients walking to Crop0: " + walking.Count());
                 }

@@ -44,6 +44,12 @@ namespace IdleCats.Example
             return state;
         }
 
+        // On the road that brings a tapped crop's cars (its AutopistaPositions): no other car drives there
+        public static bool OnCropRoad(Vector3 position, Transform crop)
+        {
+            return Mathf.Abs(position.x - crop.position.x) <= 40 && position.z >= -20 && position.z <= -6 && position.y == 0;
+        }
+
         public static void SaveState(string serverUrl, string session, GameDynamicModel state)
         {
             var form = new Dictionary<string, string> { { "session", session }, { "data_name", "game" }, { "data_time", "0" }, { "body", JsonConvert.SerializeObject(state) } };
