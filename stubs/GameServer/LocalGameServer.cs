@@ -79,7 +79,6 @@ namespace GameServer
             object answer;
             try
             {
-                if (ctx.Request.HttpMethod != "POST") throw new Refusal(405, "POST only");
                 answer = Answer(command, p);
             }
             catch (Refusal r)
