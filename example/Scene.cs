@@ -227,7 +227,7 @@ namespace IdleCats.Example
                 GameObject ship = Node("Ship", Prefab("ob_ship_" + level).transform, Vector3.zero);
                 Add<ShipView>(ship, "anim", Anim(ship, Clip("ship_arrival", 10f, 3f, "DropClient", 3.5f, "DropClient", 4f, "DropClient", 6f, "TakeClients")));
             }
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 15; i++)
             {
                 GameObject car = Prefab("NewCarClient" + i);
                 Add<CarClientView>(car, "anim", Anim(car, Clip("car_drive", 1f)), "citizen", Node("Citizen", car.transform, Vector3.zero).AddComponent<SpriteRenderer>(), "sprites", sprites);
