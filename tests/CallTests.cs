@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net;
+using System.Text;
 using GameServer;
 using IdleCats.Example;
 using UnityEngine;
@@ -67,12 +69,25 @@ namespace IdleCats.Tests
             }
         }
 
-        [Fact]
-        public void AGameWhoseDataCannotBeLoadedDoesNotStart()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AGameWhoseDataCannotBeLoadedDoesNotStart(bool answersAPage)
         {
             using (var test = new TestGame())
+            using (var page = new HttpListener())
             {
                 test.server.Dispose();
+                if (answersAPage)
+                {
+                    page.Prefixes.Add(test.server.url + "/");
+                    page.Start();
+                    page.GetContextAsync().ContinueWith(context => {
+                        byte[] html = Encoding.UTF8.GetBytes("<html>Down for maintenance</html>");
+                        context.Result.Response.OutputStream.Write(html, 0, html.Length);
+                        context.Result.Response.Close();
+                    });
+                }
                 test.Start(null);
                 EngineLoop.Quit();
                 Assert.Null(test.game.model);

@@ -135,6 +135,31 @@ namespace IdleCats.Tests
         }
 
         [Fact]
+        public void PassengersHandedOnStayWithTheirNewHolderWhenTheOldOneIsDisabled()
+        {
+            using (TestGame test = new TestGame().Start(Scene.ProgressedState()))
+            {
+                Transform boarding = null;
+                Assert.True(TestGame.RunUntil(() => (boarding = Object.FindObjectsOfType<NewPlaneController>().Select(p => p.transform.Find("PassengersIn")).FirstOrDefault(t => t.childCount > 0)) != null, 30));
+                GameObject passengers = boarding.GetChild(0).gameObject;
+                foreach (CarAirportView car in Object.FindObjectsOfType<CarAirportView>())
+                {
+                    car.Disable();
+                }
+                Assert.Same(boarding, passengers.transform.parent);
+
+                Transform pool = GameObjectPool.instance.transform;
+                Assert.True(TestGame.RunUntil(() => passengers.transform.parent == pool, 5));
+                GameObject reused = GameObjectPool.instance.getObject("ob_passenger_1");
+                Assert.Same(passengers, reused);
+                reused.transform.parent = test.scene.landingZones[0];
+                test.scene.clients.ClearAll();
+                Assert.True(reused.activeSelf);
+                Assert.Same(test.scene.landingZones[0], reused.transform.parent);
+            }
+        }
+
+        [Fact]
         public void ShipsDropClientsAndTakeTheOnesWaitingAtTheDock()
         {
             using (TestGame test = new TestGame().Start(Scene.ProgressedState()))

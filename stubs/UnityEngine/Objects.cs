@@ -11,12 +11,13 @@ namespace UnityEngine
     {
         public virtual string name { get; set; }
 
-        // A copy of the whole hierarchy and of its components; fields that point inside the hierarchy point at the copies
+        // A copy of the whole hierarchy and of its components, named as the engine names it; fields that point inside the hierarchy point at the copies
         public static GameObject Instantiate(GameObject original)
         {
             var map = new Dictionary<Object, Object>();
             var copies = new List<Component>();
             GameObject copy = CopyTree(original.transform, null, map, copies).gameObject;
+            copy.name = original.name + "(Clone)";
             foreach (Component c in copies)
             {
                 for (Type t = c.GetType(); t != typeof(Object); t = t.BaseType)

@@ -34,11 +34,16 @@ public class CallBase {
 					return;
 				}
 			}
-		} catch(HttpRequestException) {
+		} catch(Exception e) when(e is HttpRequestException || e is OperationCanceledException) { // unreachable, or timed out
 			onError(this);
 			return;
 		}
-		JsonConvert.PopulateObject(answer, this);
+		try {
+			JsonConvert.PopulateObject(answer, this);
+		} catch(JsonException) {
+			onError(this);
+			return;
+		}
 		onSuccess(this);
 	}
 } }

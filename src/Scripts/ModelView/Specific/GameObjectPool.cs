@@ -32,6 +32,7 @@ namespace zaltanix.idlecats
                     return null;
                 }
                 go = Instantiate(prefab);
+                go.name = prefab.name;
             }
             go.transform.parent = null;
             go.SetActive(active);

@@ -89,6 +89,7 @@ namespace zaltanix.idlecats
             if (passengersIn != null)
             {
                 GameObjectPool.instance.unloadObjectNow(passengersIn, true);
+                passengersIn = null;
             }
         }
 

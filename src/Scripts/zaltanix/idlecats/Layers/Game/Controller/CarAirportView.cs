@@ -105,6 +105,7 @@ namespace zaltanix.idlecats {
 				if (landingArea) {
 					passengersIn.transform.parent = transform.parent.parent.parent.Find ("IN");
 					NewClientsController.instance.ShowPlaneAnimation (transform.parent.parent.parent.Find ("Plane"));
+					passengersIn = null;
 				}
 				else {
 					GameObjectPool.instance.unloadObjectNow (passengersIn, true);
