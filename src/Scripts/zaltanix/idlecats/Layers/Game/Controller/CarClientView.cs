@@ -98,8 +98,8 @@ namespace zaltanix.idlecats {
 				for (int i = 0; i < amount; i++) {
 					var go = GameObjectPool.instance.getObject ("NewClient1");
 					if (go != null) {
-						var onv = go.GetComponent<NewClientView> ();
-						onv.WalkFromCar (positions [0].transform.parent.parent);
+						var client = go.GetComponent<NewClientView> ();
+						client.WalkFromCar (positions [0].transform.parent.parent);
 					}
 					yield return new WaitForSeconds (waitTime);
 				}

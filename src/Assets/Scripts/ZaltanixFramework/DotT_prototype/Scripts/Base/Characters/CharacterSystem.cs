@@ -208,8 +208,8 @@ namespace zaltanix.idlecats
                             }
                             break;
                         case CharacterController.eAction.Run:
-                            bool completed = MoveCharacter(characterController, deltaTime);
-                            if (!completed)
+                            bool moving = MoveCharacter(characterController, deltaTime);
+                            if (!moving)
                             {
                                 InitializeTransform(characterController.cachedTransform, characterController.targetSpot);
                                 ChooseRandomFarmerWork(characterController);
@@ -240,8 +240,8 @@ namespace zaltanix.idlecats
                         }
                         break;
                     case CharacterController.eAction.Run:
-                        bool completed = MoveCharacter(characterController, deltaTime);
-                        if (!completed)
+                        bool moving = MoveCharacter(characterController, deltaTime);
+                        if (!moving)
                         {
                             InitializeTransform(characterController.cachedTransform, characterController.targetSpot);
                             ChooseRandomFarmerWork(characterController);
@@ -272,8 +272,8 @@ namespace zaltanix.idlecats
                         break;
                     case CharacterController.eAction.Run:
                         {
-                            bool completed = MoveCharacter(characterController, deltaTime);
-                            if (!completed)
+                            bool moving = MoveCharacter(characterController, deltaTime);
+                            if (!moving)
                             {
                                 InitializeTransform(characterController.cachedTransform, characterController.targetSpot);
                                 PlayFarmerStanding(characterController);
@@ -468,8 +468,8 @@ namespace zaltanix.idlecats
                     }
                     break;
                 case CharacterController.eAction.Run:
-                    bool completed = MoveCharacter(characterController, deltaTime);
-                    if (!completed)
+                    bool moving = MoveCharacter(characterController, deltaTime);
+                    if (!moving)
                     {
                         InitializeTransform(characterController.cachedTransform, characterController.targetSpot);
                         ChooseRandomMayorBreak(characterController);
@@ -688,8 +688,8 @@ namespace zaltanix.idlecats
 
         public void CreateManager(FarmModel farmModel, int cropIndex)
         {
-            GameObject characterController = GameObjectPool.instance.getObject("manager");
-            CharacterController controller = characterController.GetComponentInChildren<CharacterController>();
+            GameObject characterObject = GameObjectPool.instance.getObject("manager");
+            CharacterController controller = characterObject.GetComponentInChildren<CharacterController>();
             int farmerTypeIndex = _gameController.model.globalModel.farmerModel.type_index;
             controller.initManager(farmModel, this, cropIndex, farmerTypeIndex);
             _characters.Add(controller);
@@ -698,8 +698,8 @@ namespace zaltanix.idlecats
         public  void CreateMayor(FarmModel farmModel)
         {
             GameFarmModel gameFarmModel = _gameController.characterSystem._gameFarmModels[farmModel.staticModel.type_index];
-            GameObject characterController = GameObjectPool.instance.getObject("mayor");
-            CharacterController controller = characterController.GetComponentInChildren<CharacterController>();
+            GameObject characterObject = GameObjectPool.instance.getObject("mayor");
+            CharacterController controller = characterObject.GetComponentInChildren<CharacterController>();
             controller.initMayor(farmModel, this);
 
             _characters.Add(controller);
@@ -709,8 +709,8 @@ namespace zaltanix.idlecats
         {
             GameCropModel gameCropModel = _gameController.characterSystem._gameFarmModels[farmModel.staticModel.type_index].crops[0];
             
-            GameObject characterController = GameObjectPool.instance.getObject("mechanic");
-            CharacterController controller = characterController.GetComponentInChildren<CharacterController>();
+            GameObject characterObject = GameObjectPool.instance.getObject("mechanic");
+            CharacterController controller = characterObject.GetComponentInChildren<CharacterController>();
             controller.initMechanic(farmModel, this);
 
             _characters.Add(controller);
@@ -720,8 +720,8 @@ namespace zaltanix.idlecats
         {
             GameCropModel gameCropModel = _gameController.characterSystem._gameFarmModels[farmModel.staticModel.type_index].crops[0];
             
-            GameObject characterController = GameObjectPool.instance.getObject("scientist");
-            CharacterController controller = characterController.GetComponentInChildren<CharacterController>();
+            GameObject characterObject = GameObjectPool.instance.getObject("scientist");
+            CharacterController controller = characterObject.GetComponentInChildren<CharacterController>();
             controller.initScientist(farmModel, this);
             _characters.Add(controller);
         }
