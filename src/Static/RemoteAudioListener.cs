@@ -76,10 +76,6 @@ namespace Zaltanix.Airport.Audio
 			Gizmos.color = Color.green;
 			Gizmos.DrawWireCube(_audioListener.transform.position, Vector3.one*0.25f);
 
-			Vector3 forward = Vector3.right;
-			Vector3 right = Vector3.forward;
-
-			Vector2 plane = new Vector2(100f, 100f);
 			Vector3 plane1 = RaycastViewportPoint(new Vector2(0.0f, 1.0f));
 			Vector3 plane2 = RaycastViewportPoint(new Vector2(1.0f, 1.0f));
 			Vector3 plane3 = RaycastViewportPoint(new Vector2(1.0f, 0.0f));

@@ -443,9 +443,6 @@ namespace zaltanix.idlecats
                 float timeAmount = 0f;
                 if (plantsIncrease > 0 && _gameController != null)
                 {
-                    MapController mapController = _gameController.mapController;
-                    MapFarmModel mapFarm = mapController.farms[0];
-
                     int cropLenght = farmModelReference.dynamicModel.cropLevels.Count;
 
                     List<int> validCrops = new List<int>();

@@ -451,7 +451,6 @@ namespace zaltanix.idlecats
 
         private void RefreshMayorAction(CharacterController characterController, float deltaTime)
         {
-            FarmModel farmModel = characterController.farmModel;
             characterController.timeLeft = Mathf.Max(characterController.timeLeft - deltaTime * characterController.animator.speed, 0);
             switch (characterController.currentAction)
             {
@@ -697,7 +696,6 @@ namespace zaltanix.idlecats
 
         public  void CreateMayor(FarmModel farmModel)
         {
-            GameFarmModel gameFarmModel = _gameController.characterSystem._gameFarmModels[farmModel.staticModel.type_index];
             GameObject characterObject = GameObjectPool.instance.getObject("mayor");
             CharacterController controller = characterObject.GetComponentInChildren<CharacterController>();
             controller.initMayor(farmModel, this);
@@ -707,8 +705,6 @@ namespace zaltanix.idlecats
 
         public void CreateMechanic(FarmModel farmModel)
         {
-            GameCropModel gameCropModel = _gameController.characterSystem._gameFarmModels[farmModel.staticModel.type_index].crops[0];
-            
             GameObject characterObject = GameObjectPool.instance.getObject("mechanic");
             CharacterController controller = characterObject.GetComponentInChildren<CharacterController>();
             controller.initMechanic(farmModel, this);
@@ -718,8 +714,6 @@ namespace zaltanix.idlecats
 
         public  void CreateScientist(FarmModel farmModel)
         {
-            GameCropModel gameCropModel = _gameController.characterSystem._gameFarmModels[farmModel.staticModel.type_index].crops[0];
-            
             GameObject characterObject = GameObjectPool.instance.getObject("scientist");
             CharacterController controller = characterObject.GetComponentInChildren<CharacterController>();
             controller.initScientist(farmModel, this);
