@@ -17,8 +17,7 @@ public class ModelManager<ModelType> where ModelType : IModelType {
 
 	public ModelType GetModel(int id) {
 		if(modelFromId.ContainsKey(id)) {
-			ModelType model = modelFromId[id];
-			return model;
+			return modelFromId[id];
 		}
 		return default (ModelType);
 	}

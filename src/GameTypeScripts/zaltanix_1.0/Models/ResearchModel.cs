@@ -41,14 +41,12 @@ public class ResearchModel {
     public double GetPrice(int typeIndex, int priceLevel) {
         double[] prices = staticModel.prices[typeIndex];
         int safePriceLevel = Mathf.Min(priceLevel, prices.Length-1);
-        double result = prices[safePriceLevel];
-        return result;
+        return prices[safePriceLevel];
     }
 
     public static double GetPrice(double[] prices, int priceLevel) {
         int safePriceLevel = Mathf.Min(priceLevel, prices.Length-1);
-        double result = prices[safePriceLevel];
-        return result;
+        return prices[safePriceLevel];
     }
 
     public string GetDescriptionValue() {

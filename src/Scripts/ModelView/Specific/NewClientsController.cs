@@ -664,7 +664,7 @@ namespace zaltanix.idlecats
                 {
                     int index = UnityEngine.Random.Range(0, docks.Count);
                     docks[index].WalkToDock(GetRandomTerminalTransform());
-                    yield return new WaitForSeconds((docksWaitTime + UnityEngine.Random.Range(0f, 6f)) / (float)docks.Count);
+                    yield return new WaitForSeconds((docksWaitTime + UnityEngine.Random.Range(0f, 6f)) / docks.Count);
                 }
                 else
                 {
